@@ -21,6 +21,14 @@ namespace gdSollaRio {
 		private Brush brush;
 		private Size imageSize;
 
+		public SamplePluginContentItem(SamplePlugin mainPlugin) {
+			this.mainPlugin = mainPlugin;
+			font = new Font("Tahoma", 8);
+			fontBold = new Font("Tahoma", 8, FontStyle.Bold, GraphicsUnit.Point);
+			brush = Brushes.Black;
+			imageSize = new Size(32, 32);
+		}
+
 		/// <summary>
 		/// Feed decides the tooltip, so set this before the item is shown. A null value throws.
 		/// </summary>
