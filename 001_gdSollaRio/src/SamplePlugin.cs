@@ -120,9 +120,10 @@ namespace gdSollaRio {
 				Stream stream = System.Reflection.Assembly.GetExecutingAssembly().
 					GetManifestResourceStream("gdSollaRio.plugin.ico");
 				Bitmap icon_16 = new Icon(stream, 16, 16).ToBitmap();
-				// The first Icon read consumed the stream. Rewinding lets the 32-pixel image come
-				// from the same resource.
-				stream.Seek(0, SeekOrigin.Begin);
+				// The first Icon read consumed the stream, and Mono's also closes it. Opening the
+				// resource again lets the 32-pixel image come from the same resource.
+				stream = System.Reflection.Assembly.GetExecutingAssembly().
+					GetManifestResourceStream("gdSollaRio.plugin.ico");
 				Bitmap icon_32 = new Icon(stream, 32, 32).ToBitmap();
 
 				IGoogleDesktopDisplayPluginHelper helper = this;
@@ -322,7 +323,8 @@ namespace gdSollaRio {
 			// image.
 			try {
 				WebClient myWebClient = new WebClient();
-				Stream myStream = myWebClient.OpenRead(imageUrl);
+				// Read whole, so the connection is free again; the image keeps the memory stream.
+				Stream myStream = new MemoryStream(myWebClient.DownloadData(imageUrl));
 				Image img = Image.FromStream(myStream);
 				return img;
 			} catch {
@@ -599,8 +601,9 @@ namespace gdSollaRio {
 		/// </summary>
 		public static void GetCards(string feedUrl, Category cat, SamplePlugin sp) {
 			WebClient myWebClient = new WebClient();
+			Stream myStream = null;
 			try {
-				Stream myStream = myWebClient.OpenRead(feedUrl);
+				myStream = myWebClient.OpenRead(feedUrl);
 				XmlTextReader categoriesReader = new XmlTextReader(myStream);
 				// No external DTDs or entities are fetched while parsing.
 				categoriesReader.XmlResolver = null;
@@ -639,6 +642,8 @@ namespace gdSollaRio {
 			} catch (Exception e) {
 				logException(e);
 			} finally {
+				// A feed that fails halfway would otherwise keep its connection busy.
+				if (myStream != null) myStream.Close();
 				myWebClient.Dispose();
 			}
 		}
