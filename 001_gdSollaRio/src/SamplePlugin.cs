@@ -462,11 +462,11 @@ namespace gdSollaRio {
 		}
 
 		public uint IsDirty() {
-			// return zero when false
+			// S_OK (0) when dirty, S_FALSE (1) when clean
 			if (isDirty) {
-				return 1;
-			} else {
 				return 0;
+			} else {
+				return 1;
 			}
 		}
 
