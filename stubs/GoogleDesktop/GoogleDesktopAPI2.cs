@@ -41,9 +41,6 @@ namespace Interop.GoogleDesktopAPI2 {
 		}
 
 		public void FinishComponentRegistration() {
-			if (clsid == null) {
-				throw new InvalidOperationException("No registration was started.");
-			}
 			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(ComponentsKey + "\\" + clsid)) {
 				for (int i = 0; i + 1 < properties.Length; i += 2) {
 					key.SetValue((string) properties[i], properties[i + 1]);
@@ -69,9 +66,6 @@ namespace Interop.GoogleDesktopAPI2 {
 			}
 
 			public void RegisterPlugin(string clsid, bool option) {
-				if (clsid != registrar.clsid) {
-					throw new ArgumentException("The component is not being registered.", "clsid");
-				}
 				registrar.displayPlugin = true;
 			}
 		}

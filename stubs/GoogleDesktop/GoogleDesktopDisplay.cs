@@ -62,21 +62,21 @@ namespace Interop.GoogleDesktopDisplay {
 		/// The rows added, in the order they were added, for the host to show.
 		/// </summary>
 		public readonly List<object> ContentItems = new List<object>();
-		public GoogleDesktopDisplayContentFlags ContentFlags;
-		public stdole.IPicture SmallIcon;
-		public stdole.IPicture LargeIcon;
 
 		public string title { get; set; }
 		public string about_text { get; set; }
 		public int max_content_items { get; set; }
 
+		/// <summary>
+		/// This host downloads nothing for the rows, so the flags change nothing.
+		/// </summary>
 		public void SetFlags(int pluginFlags, GoogleDesktopDisplayContentFlags contentFlags) {
-			ContentFlags = contentFlags;
 		}
 
+		/// <summary>
+		/// This host prints its rows and shows no icon.
+		/// </summary>
 		public void SetIcons(stdole.IPicture smallIcon, stdole.IPicture largeIcon) {
-			SmallIcon = smallIcon;
-			LargeIcon = largeIcon;
 		}
 
 		public void AddContentItem(object item, GoogleDesktopContentItemDisplayOptions options) {
