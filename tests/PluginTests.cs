@@ -1,9 +1,11 @@
 using System;
+using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using BrinoNor.Utils;
 using Interop.GoogleDesktopDisplay;
 using Xunit;
 
@@ -84,6 +86,8 @@ namespace gdSollaRio.Tests {
 			SamplePlugin plugin = host.Start();
 			byte[] saved;
 			try {
+				// Rewards has an image, which the sidebar downloads when it asks for the row's height.
+				Host.Row(plugin, 1).GetHeight(GoogleDesktopDisplayTarget.GDDT_SIDEBAR, 0, 200);
 				Host.Click(plugin, 1);
 				saved = File.ReadAllBytes(Host.SettingsFile);
 				// Back to the list, which is saved too and stays the plug-in's static state.
@@ -102,6 +106,9 @@ namespace gdSollaRio.Tests {
 			} finally {
 				plugin.SetSite(null);
 			}
+			// The saved category keeps its image.
+			Category restored = (Category) Serialization.DeserializeObject(saved, 0, saved.Length);
+			Assert.IsType<Bitmap>(restored.Image);
 		}
 
 		static string ErrorMessage(SamplePlugin plugin) {

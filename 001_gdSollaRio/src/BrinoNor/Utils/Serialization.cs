@@ -36,7 +36,8 @@ namespace BrinoNor.Utils {
 			MemoryStream memory = new MemoryStream(buffer, start, count);
 
 			BinaryFormatter format = new BinaryFormatter();
-			// Every type name in the stream, whatever its assembly, binds to Category.
+			// Every type name in the stream, whatever its assembly, binds to Category, but for the
+			// Bitmap that a category's downloaded image is.
 			format.Binder = new CategoryDeserializationBinder();
 			object result = format.Deserialize(memory);
 
@@ -57,6 +58,7 @@ namespace BrinoNor.Utils {
 	sealed class CategoryDeserializationBinder : SerializationBinder  {
 		public override Type BindToType(
 			string assemblyName, string typeName) {
+			if (typeName == typeof(System.Drawing.Bitmap).FullName) return typeof(System.Drawing.Bitmap);
 			return typeof(gdSollaRio.Category);
 		}
 	} 
