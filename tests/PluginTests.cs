@@ -106,9 +106,10 @@ namespace gdSollaRio.Tests {
 			} finally {
 				plugin.SetSite(null);
 			}
-			// The saved category keeps its image.
+			// The saved category keeps its image, and its bytes survive a round trip through a string.
 			Category restored = (Category) Serialization.DeserializeObject(saved, 0, saved.Length);
 			Assert.IsType<Bitmap>(restored.Image);
+			Assert.Equal("Rewards", ((Category) Serialization.DeserializeObject(Serialization.ByteToString(saved))).Name);
 		}
 
 		static string ErrorMessage(SamplePlugin plugin) {

@@ -25,8 +25,11 @@ namespace BrinoNor.Utils {
 			return buffer;
 		}
 
+		/// <summary>
+		/// Latin-1 maps each byte to one character and back, so any serialized form survives.
+		/// </summary>
 		public static string ByteToString(byte[] buffer) {
-			return System.Text.Encoding.UTF8.GetString(buffer, 0, buffer.Length);
+			return System.Text.Encoding.GetEncoding("iso-8859-1").GetString(buffer, 0, buffer.Length);
 		}
 
 		/// <summary>
@@ -47,10 +50,10 @@ namespace BrinoNor.Utils {
 		}
 
 		/// <summary>
-		/// Expects a string whose UTF-8 bytes are the serialized form.
+		/// Expects a string from ByteToString, whose Latin-1 bytes are the serialized form.
 		/// </summary>
 		public static object DeserializeObject(string binaryData) {
-			byte[] buffer = System.Text.Encoding.UTF8.GetBytes(binaryData);
+			byte[] buffer = System.Text.Encoding.GetEncoding("iso-8859-1").GetBytes(binaryData);
 			return DeserializeObject(buffer, 0, buffer.Length);
 		}
 	}
