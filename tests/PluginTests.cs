@@ -161,6 +161,8 @@ namespace gdSollaRio.Tests {
 			Assert.Equal("http://www.sollario.example/Finance/rss/rewards.xml", list.Elements[1].Feed);
 			Assert.Null(list.Elements[2].Feed);
 
+			// Everyday Card's end tag is no third card.
+			Assert.Equal(2, cards.Elements.Count);
 			Category platinum = cards.Elements[0], everyday = cards.Elements[1];
 			Assert.Equal(new object[] { 7.25f, 19.5f, 3 }, new object[] { platinum.Apr, platinum.Fee, platinum.Cards });
 			Assert.Equal("http://www.sollario.example/Finance/cards/platinum.html", platinum.Url);

@@ -610,7 +610,7 @@ namespace gdSollaRio {
 				while (categoriesReader.Read()) {
 					// Nodes on the document's first line are never read, even when named rate.
 					if (categoriesReader.LineNumber == 1) continue;
-					if (categoriesReader.Name != "rate") continue;
+					if (categoriesReader.NodeType != XmlNodeType.Element || categoriesReader.Name != "rate") continue;
 
 					Category newCat = new Category(cat);
 
