@@ -112,6 +112,18 @@ namespace gdSollaRio.Tests {
 			Assert.Equal("Rewards", ((Category) Serialization.DeserializeObject(Serialization.ByteToString(saved))).Name);
 		}
 
+		[Fact]
+		public void RowHeightCoversTheFeeLineBelowTheApr() {
+			int Height(float fee) {
+				Category card = new Category(null);
+				card.SetProperties("Platinum Low Rate", "", 7.25f, fee, int.MinValue, "", "");
+				SamplePluginContentItem row = new SamplePluginContentItem(null);
+				row.CategoryDisplayed = card;
+				return row.GetHeight(GoogleDesktopDisplayTarget.GDDT_SIDEBAR, 0, 200);
+			}
+			Assert.True(Height(19.5f) > Height(float.MinValue));
+		}
+
 		static string ErrorMessage(SamplePlugin plugin) {
 			object error = plugin.ContentItems.Single(row => row is ErrorItem);
 			return (string) typeof(ErrorItem).GetField("message", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(error);

@@ -173,6 +173,9 @@ namespace gdSollaRio {
 			// Width drops by the image width as in DrawItem, so the name wraps the same way.
 			if(cat.Image != null) width -= imageSize.Width;
 			float measuredHeight = g.MeasureString(cat.Name, fontBold, width).Height + g.MeasureString("APR: " + cat.Apr, font, width).Height;
+			// Below an APR line, DrawItem puts the fee, and the card count beside it, on a row of their own.
+			if(cat.Apr != float.MinValue && (cat.Fee != float.MinValue || cat.Cards != int.MinValue))
+				measuredHeight += g.MeasureString("Fee: $" + cat.Fee, font, width).Height;
 			// The height is at least the image height, plus 10 px of padding. For example, text of
 			// 28.7 px gives 28, and an image of 32 px gives 32 + 10 = 42.
 			return Math.Max((int)measuredHeight, imageSize.Height) + 10;
