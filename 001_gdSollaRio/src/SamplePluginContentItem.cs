@@ -168,7 +168,8 @@ namespace gdSollaRio {
 
 		public int GetHeight(GoogleDesktopDisplayTarget displayTarget, int dc, int width) {
 			// Measuring needs no real device, so a 1x1 bitmap supplies the Graphics.
-			Graphics g = Graphics.FromImage(new Bitmap(1, 1));
+			Bitmap bitmap = new Bitmap(1, 1);
+			Graphics g = Graphics.FromImage(bitmap);
 
 			// Width drops by the image width as in DrawItem, so the name wraps the same way.
 			if(cat.Image != null) width -= imageSize.Width;
@@ -176,6 +177,8 @@ namespace gdSollaRio {
 			// Below an APR line, DrawItem puts the fee, and the card count beside it, on a row of their own.
 			if(cat.Apr != float.MinValue && (cat.Fee != float.MinValue || cat.Cards != int.MinValue))
 				measuredHeight += g.MeasureString("Fee: $" + cat.Fee, font, width).Height;
+			g.Dispose();
+			bitmap.Dispose();
 			// The height is at least the image height, plus 10 px of padding. For example, text of
 			// 28.7 px gives 28, and an image of 32 px gives 32 + 10 = 42.
 			return Math.Max((int)measuredHeight, imageSize.Height) + 10;
