@@ -673,7 +673,7 @@ namespace gdSollaRio {
 			byte[] buffer = Serialization.SerializeObject(toSave);
 
 			FileStream settingsFile = new FileStream(Settings.FileSettings,
-				FileMode.OpenOrCreate, FileAccess.Write);
+				FileMode.Create, FileAccess.Write);
 			settingsFile.Write(buffer, 0, buffer.Length);
 			settingsFile.Close();
 		}
