@@ -639,6 +639,9 @@ namespace gdSollaRio {
 			} catch (XmlException e) {
 				logException(e);
 				CreateError("Bad data", cat, sp);
+			} catch (FormatException e) {
+				logException(e);
+				CreateError("Bad data", cat, sp);
 			} catch (Exception e) {
 				logException(e);
 			} finally {
