@@ -454,7 +454,7 @@ namespace gdSollaRio {
 
 		#region IPersistStreamInit
 		public void GetClassID(out Guid classId) {
-			classId = new Guid();
+			classId = new Guid(controlGuid);
 		}
 
 		public ulong GetSizeMax() {
