@@ -668,6 +668,7 @@ namespace gdSollaRio {
 		}
 
 		internal static void logException(Exception e) {
+			System.Diagnostics.Trace.WriteLine(e.ToString());
 		}
 
 		private static void saveCurrentCategory() {
