@@ -39,8 +39,8 @@ namespace BrinoNor.Utils {
 			MemoryStream memory = new MemoryStream(buffer, start, count);
 
 			BinaryFormatter format = new BinaryFormatter();
-			// Every type name in the stream, whatever its assembly, binds to Category, but for the
-			// Bitmap that a category's downloaded image is.
+			// Every type name in the stream, whatever its assembly, binds to Category, except the
+			// Bitmap of a category's downloaded image.
 			format.Binder = new CategoryDeserializationBinder();
 			object result = format.Deserialize(memory);
 
