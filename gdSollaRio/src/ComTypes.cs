@@ -179,7 +179,7 @@ namespace gdSollaRio {
 	public interface IObjectWithSite
 	{
 		void SetSite([MarshalAs(UnmanagedType.IUnknown)] Object site);
-		void GetPageContainer(ref Guid riid, [MarshalAs(UnmanagedType.IUnknown)] out Object site);
+		void GetSite(ref Guid riid, [MarshalAs(UnmanagedType.IUnknown)] out Object site);
 	}
 	#endregion
 }

@@ -563,7 +563,7 @@ namespace gdSollaRio {
 			}
 		}
 
-		public void GetPageContainer(ref Guid riid, out object site) {
+		public void GetSite(ref Guid riid, out object site) {
 			site = displaySite;
 		}
 		#endregion
