@@ -45,7 +45,7 @@ namespace gdSollaRio.Tests {
 			byte[] settings = { 1, 0, 0, 0, 7, 0, 0, 0 }; // version 1, itemStart 7
 			SamplePlugin plugin = new SamplePlugin();
 			plugin.Load(new MemoryUCOMIStream(settings));
-			Assert.Equal(7, plugin.get_itemStart());
+			Assert.Equal(7, plugin.ItemStart);
 
 			plugin.MaxNumberOfItems = 10;
 			Assert.Equal(0u, plugin.IsDirty()); // S_OK: dirty

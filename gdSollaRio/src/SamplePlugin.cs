@@ -238,9 +238,10 @@ namespace gdSollaRio {
 			}
 		}
 
-		public int get_itemStart()
-		{
-			return itemStart;
+		public int ItemStart {
+			get {
+				return itemStart;
+			}
 		}
 
 		#endregion
