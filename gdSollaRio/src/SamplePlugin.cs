@@ -524,7 +524,7 @@ namespace gdSollaRio {
 			// Layout must match Save: an Int32 version, then itemStart. Any other version keeps
 			// the current itemStart.
 			int nVersion = rdr.ReadInt32(); 
-			if (nVersion != 1) { 
+			if (nVersion != dataVersion) { 
 				MessageBox.Show("Invalid data version, using default values"); 
 			} else { 
 				// Read Settings 
