@@ -326,8 +326,7 @@ namespace gdSollaRio {
 				WebClient myWebClient = new WebClient();
 				// Read whole, so the connection is free again; the image keeps the memory stream.
 				Stream myStream = new MemoryStream(myWebClient.DownloadData(imageUrl));
-				Image img = Image.FromStream(myStream);
-				return img;
+				return Image.FromStream(myStream);
 			} catch {
 				return null;
 			}
