@@ -11,9 +11,9 @@ using Xunit;
 
 namespace gdSollaRio.Tests {
 	/// <summary>
-	/// Jobs 1-7, through SamplePlugin as the sidebar joins it. categories.xml holds, in order: two
-	/// categories (relative and absolute nf), a card, a category whose feed is malformed and one
-	/// whose feed is missing.
+	/// The feeds shown, browsed and remembered, through SamplePlugin as the sidebar joins it.
+	/// categories.xml holds, in order: two categories (relative and absolute nf), a card, a
+	/// category whose feed is malformed and one whose feed is missing.
 	/// </summary>
 	[Collection("plugin")]
 	public class PluginTests {
